@@ -563,6 +563,12 @@ namespace ExcelIO
             return bRtn;
         }
 
+        public enum ESheetType
+        {
+            SHEET_SHEET,
+            SHEET_CHART
+        }
+
         public bool SetElevation(string chartName, int elev, ESheetType iSheetType)
         {
             bool bRtn = false;

@@ -14,6 +14,7 @@ namespace ExcelIO
         public const int OFFICE_2003_NO = 11;
         public const int OFFICE_2007_NO = 12;
         public const int OFFICE_2010_NO = 14;
+        private const int MAX_PAGENUM = 1026; // Excel の手動改ページの上限
         private Application m_pExcelApp;
         private Workbook m_pBook;
         private Worksheet m_pSheet;
@@ -37,6 +38,7 @@ namespace ExcelIO
             try {
                 m_pExcelApp = new ApplicationClass();
                 if (m_pExcelApp != null) {
+                    m_bVisible = bVisible;
                     m_pExcelApp.Visible = bVisible;
                     m_pExcelApp.DisplayAlerts = false;
                     m_pExcelApp.ScreenUpdating = bVisible;
@@ -132,7 +134,7 @@ namespace ExcelIO
         {
             int iStart = 0;
             string sBookName = sFileName;
-            int iSep = sBookName.LastIndexOf('\\');
+            int iSep = sBookName.LastIndexOfAny(new[] { '\\', '/' });
             if (iSep > 0) {
                 sBookName = sBookName.Remove(0, iSep + 1);
             }
@@ -573,6 +575,26 @@ namespace ExcelIO
             return index;
         }
 
+        private string getColumnName(int nCol)
+        {
+            string sName = "";
+            while (nCol > 0) {
+                sName = (char)('A' + (nCol - 1) % 26) + sName;
+                nCol = (nCol - 1) / 26;
+            }
+            return sName;
+        }
+
+        private string getCellAddressName(int nCol, int nRow)
+        {
+            return getColumnName(nCol) + nRow.ToString();
+        }
+
+        private string GetRangeAddress(int nColFrom, int nColTo, int nRowFrom, int nRowTo)
+        {
+            return getCellAddressName(nColFrom, nRowFrom) + ":" + getCellAddressName(nColTo, nRowTo);
+        }
+
         public bool SetActiveSheet(string sSheetName)
         {
             int idx = _getSheetIndex(sSheetName);
@@ -737,6 +759,22 @@ namespace ExcelIO
                 if (result) {
                     return MoveSheet(sCopySheetName, sPositionName);
                 }
+            }
+            return false;
+        }
+
+        public bool MoveSheet(string sSheetName, string sPositionName)
+        {
+            int idx = _getSheetIndex(sSheetName);
+            int pos = _getSheetIndex(sPositionName);
+            if (idx > 0 && pos > 0) {
+                Worksheet sh = (Worksheet)m_pBook.Worksheets.get_Item(idx);
+                Worksheet posSh = (Worksheet)m_pBook.Worksheets.get_Item(pos);
+                //指定シートの右に移動
+                sh.Move(Type.Missing, posSh);
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(posSh);
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(sh);
+                return true;
             }
             return false;
         }

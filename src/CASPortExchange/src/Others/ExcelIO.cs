@@ -43,6 +43,38 @@ namespace ExcelIO
         }
 
         /// <summary>
+        /// 设置指定行之间的行高自适应
+        /// </summary>
+        /// <param name="nRowFrom">起始行，从1开始</param>
+        /// <param name="nRowTo">终止行，包含此行</param>
+        public void SetRowAutoFit(int nRowFrom, int nRowTo)
+        {
+            Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
+            string sRow = Convert.ToString(nRowFrom) + @":" + Convert.ToString(nRowTo);
+            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).Range[sRow, Type.Missing]);
+            Excel.Range pEntireRow = pRange.EntireRow;
+            pEntireRow.AutoFit();
+            Marshal.ReleaseComObject(pEntireRow);
+            Marshal.ReleaseComObject(pRange);
+            Marshal.ReleaseComObject(pSheetApp);
+        }
+
+        /// <summary>
+        /// 设置指定行的行高
+        /// </summary>
+        /// <param name="dHeight">指定的行高值</param>
+        /// <param name="nRow">待设置的行数字</param>
+        public void SetRowHeight(double dHeight, int nRow)
+        {
+            Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
+            string sRow = Convert.ToString(nRow) + @":" + Convert.ToString(nRow);
+            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).Range[sRow, Type.Missing]);
+            pRange.RowHeight = (object)dHeight;
+            Marshal.ReleaseComObject(pRange);
+            Marshal.ReleaseComObject(pSheetApp);
+        }
+
+        /// <summary>
         /// 设置指定列的列宽
         /// </summary>
         /// <param name="nW">指定的宽度值</param>
@@ -524,6 +556,21 @@ namespace ExcelIO
         }
 
         /// <summary>
+        /// 判断指定的单元格是否为错误值（#N/A 等）
+        /// Excel 的错误值以 Int32 的形式返回
+        /// </summary>
+        /// <param name="sCell">指定的数据单元</param>
+        private bool IsErrorCell(string sCell)
+        {
+            Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
+            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)(pSheetApp)).get_Range(sCell, Type.Missing));
+            bool bRet = pRange.Value2 is Int32;
+            Marshal.ReleaseComObject(pRange);
+            Marshal.ReleaseComObject(pSheetApp);
+            return bRet;
+        }
+
+        /// <summary>
         /// 读取格式为合并单元的某指定单元的数值，以string形式返回
         /// </summary>
         /// <param name="nCol">指定的数字列</param>
@@ -898,6 +945,25 @@ namespace ExcelIO
             }
             Marshal.ReleaseComObject(pSheetApp);
             return true;
+        }
+
+        /// <summary>
+        /// 矩阵范围内一个单元格的字符串数据
+        /// 写入单元格时 Excel 取其默认成员 ToString() 的值
+        /// </summary>
+        public class RangeStringArray
+        {
+            private string m_sText;
+
+            public RangeStringArray(string sText)
+            {
+                m_sText = sText;
+            }
+
+            public override string ToString()
+            {
+                return m_sText;
+            }
         }
 
         /// <summary>

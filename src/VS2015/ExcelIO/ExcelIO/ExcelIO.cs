@@ -226,6 +226,14 @@ namespace ExcelIO
             m_pSelectRange.Font.Underline = bUnderLine;
         }
 
+        public enum Alignment
+        {
+            Stretch,
+            Left,
+            Center,
+            Right
+        }
+
         public void SetCellHorizontalAlignment(int nCol, int nRow, int nAlign)
         {
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
