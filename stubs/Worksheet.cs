@@ -137,11 +137,11 @@ namespace Microsoft.Office.Interop.Excel
         internal int Col { get { return Convert.ToInt32(P["Col"]); } }
         internal object Raw { get { return Get("Value"); } }
 
-        /// <summary>The value as Excel keeps it: numbers as double, error literals as Int32 codes, "=..." as a formula.</summary>
+        /// <summary>The value as Excel keeps it: numbers as double, error literals as Int32 codes (kept as their literal), "=..." as a formula.</summary>
         internal object Value
         {
-            get { return Typed(Raw); }
-            set { Set(Typed(value), "Value"); }
+            get { return Raw is string ? Typed(Raw) : Raw; }
+            set { Set(Typed(value) is int ? Text(Typed(value)) : Typed(value), "Value"); }
         }
 
         internal override bool Empty { get { return P.Count <= 2 && Kids.All(k => k.Empty); } }

@@ -992,15 +992,15 @@ namespace ExcelIO
             int nTotalCol = nRLCol - nLUCol + 1;
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
             int nCount = 0;
-            for (int nRow = nLURow; nRow < nTotalRow; nRow++)
+            for (int nRow = nLURow; nRow <= nRLRow && nCount < raRangeText.Count; nRow++)
             {
-                for (int nCol = nLUCol; nCol < nTotalCol; nCol++)
+                for (int nCol = nLUCol; nCol <= nRLCol; nCol++)
                 {
                     Excel.Range pRange = pSheetApp.Cells;
                     pRange[nRow, nCol] = raRangeText[nCount];
                     Marshal.ReleaseComObject(pRange);
                     nCount++;
-                    if (raRangeText[nCount] == null)
+                    if (nCount >= raRangeText.Count || raRangeText[nCount] == null)
                     {
                         break;
                     }
