@@ -65,17 +65,39 @@ namespace ExcelIO
                     border = range.Borders[Excel.XlBordersIndex.xlEdgeRight];
                         break;
                 case 5:
-                    border = range.Borders[Excel.XlBordersIndex.xlDiagonalDown];
+                    border = range.Borders[Excel.XlBordersIndex.xlDiagonalUp];
                     break;
                 case 6:
-                    border = range.Borders[Excel.XlBordersIndex.xlDiagonalUp];
+                    border = range.Borders[Excel.XlBordersIndex.xlDiagonalDown];
                         break;
+                case 7:
+                    border = range.Borders[Excel.XlBordersIndex.xlInsideVertical];
+                    break;
+                case 8:
+                    border = range.Borders[Excel.XlBordersIndex.xlInsideHorizontal];
+                    break;
             }
 
             if (border != null)
                 border.LineStyle = Excel.XlLineStyle.xlLineStyleNone;
 
             System.Runtime.InteropServices.Marshal.ReleaseComObject(range);
+            System.Runtime.InteropServices.Marshal.ReleaseComObject(sheet);
+        }
+
+        /// <summary>範囲を選択する（選択範囲に対する罫線・色・書式・入力規則の操作で使う）</summary>
+        public void SelectRange(int nStartCol, int nStartRow, int nEndCol, int nEndRow)
+        {
+            if (this.m_pSelectRange != null)
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_pSelectRange);
+
+            Excel.Worksheet sheet = (Excel.Worksheet)this.m_pBook.ActiveSheet;
+
+            string sRange1 = this.getCellAddressName(nStartCol, nStartRow);
+            string sRange2 = this.getCellAddressName(nEndCol, nEndRow);
+            this.m_pSelectRange = sheet.Range[sRange1, sRange2];
+            this.m_pSelectRange.Select();
+
             System.Runtime.InteropServices.Marshal.ReleaseComObject(sheet);
         }
 
