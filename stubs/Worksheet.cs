@@ -571,7 +571,7 @@ namespace Microsoft.Office.Interop.Excel
     /// <summary>One edge of a cell; a line style of none removes it.</summary>
     public class Border : StandIn
     {
-        internal override bool Empty { get { return P.Count <= 1; } }
+        internal override bool Empty { get { return P.Keys.All(k => k == "Index"); } }
 
         public object LineStyle
         {

@@ -463,7 +463,6 @@ namespace ExcelIO
             }
             finally
             {
-                bRtn = false;
             }
 
             return bRtn;
@@ -557,7 +556,6 @@ namespace ExcelIO
             }
             finally
             {
-                bRtn = false;
             }
 
             return bRtn;
