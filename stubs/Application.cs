@@ -65,7 +65,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public Workbook get_Item(object Index)
         {
-            return Index is string ? List.First(b => b.Name == (string)Index) : List[Convert.ToInt32(Index) - 1];
+            return List[Convert.ToInt32(Index) - 1];
         }
 
         public Workbook Add(object Template)
@@ -194,7 +194,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public object get_Item(object Index)
         {
-            return Index is string ? List.First(s => SheetName(s) == (string)Index) : List[Convert.ToInt32(Index) - 1];
+            return List[Convert.ToInt32(Index) - 1];
         }
 
         public IEnumerator GetEnumerator() { return List.GetEnumerator(); }

@@ -28,7 +28,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public object Item(object Index)
         {
-            return Index is string ? List.First(c => c.Name == (string)Index) : List[Convert.ToInt32(Index) - 1];
+            return List[Convert.ToInt32(Index) - 1];
         }
 
         public IEnumerator GetEnumerator() { return List.GetEnumerator(); }
@@ -36,7 +36,6 @@ namespace Microsoft.Office.Interop.Excel
 
     public class ChartObject : StandIn
     {
-        public string Name { get { return Get<string>(null); } }
         public double Left { get { return Get(0.0); } set { Set(value); } }
         public double Top { get { return Get(0.0); } set { Set(value); } }
         public Chart Chart { get { return Kid<Chart>(); } }
@@ -110,7 +109,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public Series Item(object Index)
         {
-            return Index is string ? List.First(s => s.Name == (string)Index) : List[Convert.ToInt32(Index) - 1];
+            return List[Convert.ToInt32(Index) - 1];
         }
 
         public Series NewSeries()
@@ -142,12 +141,6 @@ namespace Microsoft.Office.Interop.Excel
 
         public string Formula
         {
-            get
-            {
-                string sName = Get<string>("", "Name");
-                return "=SERIES(" + (sName.Contains("!") ? sName.TrimStart('=') : "\"" + sName + "\"") + "," + XValues + "," + Values + ","
-                    + (Parent.Kids.OfType<Series>().ToList().IndexOf(this) + 1) + ")";
-            }
             set
             {
                 Match m = Regex.Match(value, @"^=SERIES\((.*)\)$", RegexOptions.IgnoreCase);
@@ -170,9 +163,9 @@ namespace Microsoft.Office.Interop.Excel
             }
         }
 
+        /// <summary>Absolute R1C1 references (R2C1) are taken as their A1 form ($A$2).</summary>
         public string FormulaR1C1
         {
-            get { return Regex.Replace(Formula, @"\$([A-Z]+)\$([0-9]+)", m => "R" + m.Groups[2].Value + "C" + new Range(null, m.Groups[1].Value + "1").C1); }
             set { Formula = Regex.Replace(value, @"R([0-9]+)C([0-9]+)", m => "$" + Range.Address(1, int.Parse(m.Groups[2].Value)).TrimEnd('1') + "$" + m.Groups[1].Value); }
         }
 

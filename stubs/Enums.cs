@@ -4,7 +4,7 @@ namespace Microsoft.Office.Interop.Excel
     public enum XlBordersIndex { xlDiagonalDown = 5, xlDiagonalUp = 6, xlEdgeLeft = 7, xlEdgeTop = 8, xlEdgeBottom = 9, xlEdgeRight = 10, xlInsideVertical = 11, xlInsideHorizontal = 12 }
     public enum XlLineStyle { xlContinuous = 1, xlDash = -4115, xlDashDot = 4, xlDashDotDot = 5, xlDot = -4118, xlDouble = -4119, xlLineStyleNone = -4142, xlSlantDashDot = 13 }
     public enum XlBorderWeight { xlHairline = 1, xlThin = 2, xlMedium = -4138, xlThick = 4 }
-    public enum XlCalculation { xlCalculationAutomatic = -4105, xlCalculationManual = -4135, xlCalculationSemiautomatic = 2 }
+    public enum XlCalculation { xlCalculationAutomatic = -4105 }
     public enum XlFileFormat { xlWorkbookNormal = -4143, xlExcel8 = 56 }
     public enum XlSaveAsAccessMode { xlExclusive = 3 }
     public enum XlFixedFormatType { xlTypePDF = 0 }
@@ -19,7 +19,7 @@ namespace Microsoft.Office.Interop.Excel
     public enum XlSearchOrder { xlByRows = 1 }
     public enum XlRangeValueDataType { xlRangeValueDefault = 10 }
     public enum XlDVType { xlValidateInputOnly = 0, xlValidateWholeNumber = 1, xlValidateDecimal = 2, xlValidateList = 3 }
-    public enum XlDVAlertStyle { xlValidAlertStop = 1, xlValidAlertWarning = 2, xlValidAlertInformation = 3 }
+    public enum XlDVAlertStyle { xlValidAlertStop = 1 }
     public enum XlFormatConditionOperator { xlBetween = 1, xlNotBetween = 2, xlEqual = 3, xlNotEqual = 4, xlGreater = 5, xlLess = 6, xlGreaterEqual = 7, xlLessEqual = 8 }
     public enum XlIMEMode { xlIMEModeNoControl = 0 }
     public enum Constants { xlBoth = 1, xlLeft = -4131, xlCenter = -4108, xlRight = -4152, xlTop = -4160, xlBottom = -4107 }
@@ -31,6 +31,6 @@ namespace Microsoft.Office.Core
     public enum MsoTriState { msoCTrue = -1, msoFalse = 0, msoTriStateToggle = -3, msoTrue = 1 }
     public enum MsoScaleFrom { msoScaleFromTopLeft = 0 }
     public enum MsoAutoShapeType { msoShapeMixed = -2, msoShapeRectangle = 1 }
-    public enum MsoShapeType { msoAutoShape = 1, msoFormControl = 8, msoLine = 9, msoPicture = 13, msoTextBox = 17 }
+    public enum MsoShapeType { msoAutoShape = 1, msoLine = 9, msoPicture = 13 }
     public enum MsoLineStyle { msoLineSingle = 1 }
 }

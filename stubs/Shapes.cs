@@ -16,7 +16,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public object TextBoxes(object Index)
         {
-            return Index is string ? Kids.OfType<TextBox>().First(t => t.Name == (string)Index) : Kids.OfType<TextBox>().ElementAt(Convert.ToInt32(Index) - 1);
+            return Kids.OfType<TextBox>().First(t => Equals(t.Get("Name"), Index));
         }
 
         /// <summary>Pastes a shape that was cut; a format that names JPEG turns its picture into a JPEG one.</summary>
@@ -102,7 +102,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public Shape Item(object Index)
         {
-            return Index is string ? Sheet.Kids.OfType<Shape>().First(s => s.Name == (string)Index) : Sheet.Kids.OfType<Shape>().ElementAt(Convert.ToInt32(Index) - 1);
+            return Sheet.Kids.OfType<Shape>().ElementAt(Convert.ToInt32(Index) - 1);
         }
 
         Shape New(string sKind, MsoShapeType type, MsoAutoShapeType autoType, float left, float top, float width, float height)
@@ -153,7 +153,6 @@ namespace Microsoft.Office.Interop.Excel
 
     public class TextBox : StandIn
     {
-        public string Name { get { return Get<string>(null); } }
         public string Text { get { return Get<string>(""); } set { Set(value); } }
     }
 

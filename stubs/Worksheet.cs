@@ -632,7 +632,6 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Validation : StandIn
     {
-        public object Type { get { return Get(); } }
         public bool ShowError { get { return Get(false); } set { Set(value); } }
         public string ErrorMessage { get { return Get<string>(null); } set { Set(value); } }
         public string ErrorTitle { get { return Get<string>(null); } set { Set(value); } }

@@ -190,8 +190,8 @@ namespace ExcelIO.Tests
         {
             m_excel.StartUpExcel(false);
             Assert.Equal((int)XlCalculation.xlCalculationAutomatic, m_excel.GetReCalculationMode());
-            m_excel.SetReCalculationMode((int)XlCalculation.xlCalculationManual);
-            Assert.Equal((int)XlCalculation.xlCalculationManual, m_excel.GetReCalculationMode());
+            m_excel.SetReCalculationMode(-4135); // xlCalculationManual
+            Assert.Equal(-4135, m_excel.GetReCalculationMode());
         }
     }
 }
