@@ -40,6 +40,7 @@ namespace ExcelIO.Tests
             Assert.Equal(new object[] { "a2", 1.0, "x" }, m_excel.GetValueToRow(1, 3, 2));
             Assert.Equal(new object[] { "b1" }, m_excel.GetValueToRow(2, 2, 1));
             Assert.Equal("A2:C5", m_excel.GetRange(2, 1, 5, 3));
+            Assert.Equal("Z1:AB2", m_excel.GetRange(1, 26, 2, 28));
         }
 
         [Fact]

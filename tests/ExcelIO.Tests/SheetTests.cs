@@ -59,6 +59,9 @@ namespace ExcelIO.Tests
             Assert.False(m_excel.CopyWorksheet("Sheet1", "Lost", "Missing"));
             Assert.False(m_excel.CopyWorksheet("Missing", "Lost", 1));
             Assert.Equal(new[] { "LeftCopy", "Sheet1", "RightCopy", "End", "Moved" }, SheetNames());
+            Assert.True(m_excel.MoveSheet("LeftCopy", "RightCopy"));
+            Assert.False(m_excel.MoveSheet("LeftCopy", "Missing"));
+            Assert.Equal(new[] { "Sheet1", "RightCopy", "LeftCopy", "End", "Moved" }, SheetNames());
             m_excel.SetActiveSheet("Moved");
             Assert.Equal("original", m_excel.GetCellValue("A1"));
         }
