@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Microsoft.Office.Core;
 
 namespace Microsoft.Office.Interop.Excel
 {

@@ -4,9 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
-using System.Xml.Linq;
 using Excel = Microsoft.Office.Interop.Excel;
 
 namespace Microsoft.Office.Interop.Excel
@@ -339,7 +337,7 @@ namespace Microsoft.Office.Interop.Excel
             int nRows = R2 - R1 + 1, nCols = C2 - C1 + 1;
             int nRepR = (dest.R2 - dest.R1 + 1) % nRows == 0 ? (dest.R2 - dest.R1 + 1) / nRows : 1;
             int nRepC = (dest.C2 - dest.C1 + 1) % nCols == 0 ? (dest.C2 - dest.C1 + 1) / nCols : 1;
-            List<Cell> src = UsedCells().Select(Clone).ToList();
+            List<Cell> src = UsedCells().Select(StandIn.Clone).ToList();
             for (int i = 0; i < nRepR; i++)
             {
                 for (int j = 0; j < nRepC; j++)
@@ -356,8 +354,6 @@ namespace Microsoft.Office.Interop.Excel
                 }
             }
         }
-
-        static Cell Clone(Cell c) { return StandIn.Clone(c); }
 
         #endregion
 
