@@ -63,6 +63,7 @@ namespace Microsoft.Office.Interop.Excel
         public float Width { get { return Get(0f); } set { Set(value); } }
         public float Height { get { return Get(0f); } set { Set(value); } }
         public LineFormat Line { get { return Kid<LineFormat>(); } }
+        public TextFrame TextFrame { get { return Kid<TextFrame>(); } }
 
         // Selecting a shape leaves nothing behind that a later call reads.
         public void Select(object Replace) { }
@@ -92,6 +93,13 @@ namespace Microsoft.Office.Interop.Excel
         public float Weight { get { return Get(0.75f); } set { Set(value); } }
         public MsoLineStyle Style { get { return Get(MsoLineStyle.msoLineSingle); } set { Set(value); } }
         public MsoTriState Visible { get { return Get(MsoTriState.msoTrue); } set { Set(value); } }
+    }
+
+    /// <summary>A shape's text; it is kept in the frame itself.</summary>
+    public class TextFrame : StandIn
+    {
+        /// <summary>With no start and length, the whole text.</summary>
+        public Characters Characters() { return StandIn.View<Characters>(new StandIn[] { this }); }
     }
 
     public class Shapes

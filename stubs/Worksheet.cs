@@ -595,9 +595,10 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    /// <summary>A run of characters of a cell's text, with a font of its own.</summary>
+    /// <summary>A run of characters of a cell's text, with a font of its own; or a shape's whole text.</summary>
     public class Characters : StandIn
     {
+        public string Text { get { return Get<string>(""); } set { Set(value); } }
         public Font Font { get { return StandIn.View<Font>(Targets.Select(t => t.Kid<Font>())); } }
     }
 

@@ -627,6 +627,7 @@ namespace ExcelIO
                 System.Convert.ToSingle(range.Left) + System.Convert.ToSingle(dShiftX),
                 System.Convert.ToSingle(range.Top) + System.Convert.ToSingle(dShiftY),
                 System.Convert.ToSingle(range.Width), System.Convert.ToSingle(range.Height));
+            sh.TextFrame.Characters().Text = sText;
 
             System.Runtime.InteropServices.Marshal.ReleaseComObject(sh);
             System.Runtime.InteropServices.Marshal.ReleaseComObject(shapes);

@@ -94,14 +94,15 @@ namespace ExcelIO.Tests
         public void ShapesAndLinesArePlacedAndFound()
         {
             NewBook();
-            m_excel.AddAutoShape("B2", 3, 4, 1, "");
-            m_excel.AddAutoShape(3, 3, 0, 0, 9, "");
+            m_excel.AddAutoShape("B2", 3, 4, 1, "Deadline Friday");
+            m_excel.AddAutoShape(3, 3, 0, 0, 9, "Ask Mia");
             m_excel.AddArrowLine(110, 70, 10, 20, 2.5);
             Assert.Equal(51, m_excel.GetAutoShapeLeftLocate(MsoAutoShapeType.msoShapeRectangle, MsoShapeType.msoAutoShape, 40, 60, 30));
             Assert.Equal(-1, m_excel.GetAutoShapeLeftLocate(MsoAutoShapeType.msoShapeRectangle, MsoShapeType.msoAutoShape, 60, 200, 30));
             Assert.Equal(96, m_excel.GetAutoShapeLeftLocate((MsoAutoShapeType)9, MsoShapeType.msoAutoShape, 0, 200, 40));
             XElement[] shapes = Sheet(SaveAndRead(), "Sheet1").Elements("Shape").ToArray();
             Assert.Equal(new[] { 51f, 19, 48, 15 }, Place(shapes[0]));
+            Assert.Equal(new[] { "Deadline Friday", "Ask Mia" }, shapes.Take(2).Select(e => (string)e.Element("TextFrame").Attribute("Text")));
             Assert.Equal(new[] { 10f, 20, 100, 50 }, Place(shapes[2]));
             Assert.Equal("2.5", (string)shapes[2].Element("LineFormat").Attribute("Weight"));
         }
