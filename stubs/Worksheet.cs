@@ -574,13 +574,14 @@ namespace Microsoft.Office.Interop.Excel
             get { return Get(); }
             set
             {
-                Each(b =>
-                {
-                    foreach (string s in b.P.Keys.Where(k => k != "Index").ToList())
-                        b.P.Remove(s);
-                });
                 if (Convert.ToInt32(value) != (int)XlLineStyle.xlLineStyleNone)
                     Set(value);
+                else
+                    Each(b =>
+                    {
+                        foreach (string s in b.P.Keys.Where(k => k != "Index").ToList())
+                            b.P.Remove(s);
+                    });
             }
         }
 

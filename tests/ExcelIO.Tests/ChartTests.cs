@@ -82,7 +82,7 @@ namespace ExcelIO.Tests
             Assert.Equal(2, m_excel.GetChartSeriesNum());
             Assert.True(m_excel.SetNewSeriesCollection("=Data!$A$2:$A$3", "=Data!$C$2:$C$3"));
             Assert.True(m_excel.SetNewSeriesCollection("Data", 1, 2, 2, 2, 2, 3, 1, 2, 1, 3));
-            Assert.True(m_excel.SetNewSeriesCollection("=SERIES('Data'!R1C3,'Data'!R2C1:R3C1,'Data'!R2C3:R3C3,6)", Color.Red, false, 2, 3));
+            Assert.True(m_excel.SetNewSeriesCollection("=SERIES('Data'!R1C3,'Data'!R2C1:R3C1,'Data'!R2C3:R3C3,6)", Color.Lime, false, 2, 3));
             Assert.True(m_excel.SetNewSeriesCollectionBar("=SERIES(\"Bar\",,'Data'!R2C2:R3C2,7)", Color.Lime, false, 1, 1.5f));
             Assert.True(m_excel.SetNewSeriesCollectionArea("=SERIES(\"Area\",,'Data'!R2C3:R3C3,8)", Color.Blue, false, 1, 2f));
             Assert.True(m_excel.SetNewMultiSeriesCollection("Data", new object[,] { { 1, 3 } }, new object[,] { { 2, 1 } }, new object[,] { { 3, 1 } }, new object[,] { { 2, 3 } }, new object[,] { { 3, 3 } }));
@@ -90,7 +90,7 @@ namespace ExcelIO.Tests
             Assert.True(m_excel.ModifySeriesCollection(2, "=SERIES(\"Two\",'Data'!R2C1:R3C1,'Data'!R2C2:R2C2,2)"));
             Assert.True(m_excel.ModifySeriesCollection(3, Color.Blue, "=SERIES(\"Three\",,'Data'!R3C3:R3C3,3)"));
             Assert.True(m_excel.SetSeriesName(4, "Four"));
-            Assert.True(m_excel.SetChartLineColor(5, Color.Red));
+            Assert.True(m_excel.SetChartLineColor(4, Color.Red));
             Assert.True(m_excel.SetChartLineColor(6, 7));
             Assert.Equal(8, m_excel.GetChartSeriesNum());
 
@@ -108,7 +108,7 @@ namespace ExcelIO.Tests
             }, SeriesOf(chart));
             XElement[] series = chart.Element("Chart").Elements("Series").ToArray();
             Func<int, string, string> border = (i, a) => (string)series[i].Element("Border").Attribute(a);
-            Assert.Equal(new[] { "16711680", "3", "-4142", "-4115", "-4138" }, new[] { border(2, "Color"), border(4, "ColorIndex"), (string)series[4].Attribute("MarkerStyle"), border(4, "LineStyle"), border(4, "Weight") });
+            Assert.Equal(new[] { "16711680", "3", "4", "-4142", "-4115", "-4138" }, new[] { border(2, "Color"), border(3, "ColorIndex"), border(4, "ColorIndex"), (string)series[4].Attribute("MarkerStyle"), border(4, "LineStyle"), border(4, "Weight") });
             Assert.Equal(new[] { "7", "52", "4", "1.5" }, new[] { border(5, "ColorIndex"), (string)series[5].Attribute("ChartType"), (string)series[5].Element("Interior").Attribute("ColorIndex"), (string)series[5].Descendants("LineFormat").Single().Attribute("Weight") });
             Assert.Equal(new[] { "76", "5", "0.3", "0" }, new[] { (string)series[6].Attribute("ChartType"), (string)series[6].Element("Interior").Attribute("ColorIndex"), (string)series[6].Descendants("FillFormat").Single().Attribute("Transparency"), (string)series[6].Descendants("LineFormat").Single().Attribute("Visible") });
 
