@@ -52,6 +52,9 @@ namespace ExcelIO.Tests
             Assert.Equal(new object[] { "1st", "2nd", "3rd", "4th" }, new[] { "B3", "C3", "B4", "C4" }.Select(m_excel.GetCellValue));
             Assert.True(m_excel.SetRangeValue(1, 1, 2, 2, items.Take(3).ToList()));
             Assert.Equal(new object[] { "1st", "2nd", "3rd", "" }, new[] { "A1", "B1", "A2", "B2" }.Select(m_excel.GetCellValue));
+            items.Insert(1, null);
+            Assert.True(m_excel.SetRangeValue(6, 1, 7, 3, items));
+            Assert.Equal(new object[] { "1st", "", "2nd", "3rd", "4th" }, new[] { "A6", "B6", "A7", "B7", "C7" }.Select(m_excel.GetCellValue));
         }
 
         [Fact]

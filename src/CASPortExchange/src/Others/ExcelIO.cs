@@ -233,6 +233,8 @@ namespace ExcelIO
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
             Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).get_Range(sName, sName));
             pRange.MergeCells = false;
+            Marshal.ReleaseComObject(pRange);
+            Marshal.ReleaseComObject(pSheetApp);
         }
         /// <summary>
         /// 从指定的Excel 单元格里获取指定的值
@@ -284,8 +286,10 @@ namespace ExcelIO
             for (int nCol = nFirstCol; nCol <= nEndCol; nCol++)
             {
                 Excel.Range pRange = pSheetApp.Cells;
-                string sText = Convert.ToString(pRange[nRow, nCol]);
+                Excel.Range pCell = (Excel.Range)pRange[nRow, nCol];
+                string sText = Convert.ToString(pCell.Text);
                 asText.Add(sText);
+                Marshal.ReleaseComObject(pCell);
                 Marshal.ReleaseComObject(pRange);
             }
             Marshal.ReleaseComObject(pSheetApp);
@@ -310,8 +314,10 @@ namespace ExcelIO
             for (int nRow = nFirstRow; nRow <= nEndRow; nRow++)
             {
                 Excel.Range pRange = pSheetApp.Cells;
-                string sText = Convert.ToString(pRange[nRow, nCol]);
+                Excel.Range pCell = (Excel.Range)pRange[nRow, nCol];
+                string sText = Convert.ToString(pCell.Text);
                 asText.Add(sText);
+                Marshal.ReleaseComObject(pCell);
                 Marshal.ReleaseComObject(pRange);
             }
             Marshal.ReleaseComObject(pSheetApp);
@@ -1002,6 +1008,7 @@ namespace ExcelIO
                     nCount++;
                     if (nCount >= raRangeText.Count || raRangeText[nCount] == null)
                     {
+                        nCount++;
                         break;
                     }
                 }
@@ -1126,16 +1133,18 @@ namespace ExcelIO
             Excel.Range pCopyRange = (Excel.Range)(((Excel._Worksheet)m_pSheet).get_Range(sCopyRange, Type.Missing));
             Excel.Range pPasteRange = (Excel.Range)(((Excel._Worksheet)m_pSheet).get_Range(sPasteRange, Type.Missing));
 
+            bool bRet = true;
             try
             {
                 pCopyRange.Copy(pPasteRange);
             }
             catch (Exception)
             {
+                bRet = false;
             }
             Marshal.ReleaseComObject(pPasteRange);
             Marshal.ReleaseComObject(pCopyRange);
-            return true;
+            return bRet;
         }
         #endregion
 
