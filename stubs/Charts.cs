@@ -62,6 +62,9 @@ namespace Microsoft.Office.Interop.Excel
         public object Elevation { get { return Get() ?? 15.0; } set { Set(value); } }
         public ChartTitle ChartTitle { get { return Kid<ChartTitle>(); } }
 
+        /// <summary>Makes a chart sheet the active sheet.</summary>
+        public void Activate() { ((Workbook)Parent).Active = this; }
+
         public Legend Legend
         {
             get

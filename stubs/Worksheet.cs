@@ -588,11 +588,16 @@ namespace Microsoft.Office.Interop.Excel
         public object Weight { get { return Get(); } set { Set(value); } }
         public object ColorIndex { get { return Get(); } set { Set(value); } }
 
-        /// <summary>Excel's colour number, blue * 65536 + green * 256 + red; a System.Drawing.Color is taken as that.</summary>
+        /// <summary>Excel's colour number, blue * 65536 + green * 256 + red; anything but a number is a type mismatch.</summary>
         public object Color
         {
             get { return Get(); }
-            set { Set(value is System.Drawing.Color ? ((System.Drawing.Color)value).B * 65536 + ((System.Drawing.Color)value).G * 256 + ((System.Drawing.Color)value).R : value); }
+            set
+            {
+                if (!(value is IConvertible))
+                    throw Error("Type mismatch.", unchecked((int)0x80020005));
+                Set(value);
+            }
         }
     }
 

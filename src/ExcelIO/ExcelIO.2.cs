@@ -216,7 +216,7 @@ namespace ExcelIO
 			try
 			{
 				pSeries.FormulaR1C1 = sFormula;
-				pSeries.Border.Color = cr;
+				pSeries.Border.Color = ColorTranslator.ToOle(cr);
 			}
 			catch (Exception)
 			{
@@ -262,9 +262,11 @@ namespace ExcelIO
             string sSeriesName = ("='" + sheetName + "'!$" + sKeretuCol + "$" + sKeretuName);
 
             // Y値
-            string sValRange = "='" + sheetName + "'!$" + sXColS + "$" + sXRowS + ":$" + sXColE + "$" + sXRowE;
+            string sValRange = "='" + sheetName + "'!$" + sYColS + "$" + sYRowS + ":$" + sYColE + "$" + sYRowE;
             // X値
-            string sXValRange = "='" + sheetName + "'!$" + sYColS + "$" + sYRowS + ":$" + sYColE + "$" + sYRowE;
+            string sXValRange = "='" + sheetName + "'!$" + sXColS + "$" + sXRowS + ":$" + sXColE + "$" + sXRowE;
+
+            bool bRtn = true;
 
             // データ系列を追加
             Excel.SeriesCollection pSeries = (Excel.SeriesCollection)m_pChartObj.Chart.SeriesCollection(Type.Missing);
@@ -277,12 +279,12 @@ namespace ExcelIO
             }
             catch (Exception)
             {
-                
+                bRtn = false;
             }
             Marshal.ReleaseComObject(pNewSeries);
             Marshal.ReleaseComObject(pSeries);
 
-            return true;
+            return bRtn;
         }
 
         public bool SetNewSeriesCollection(string sRangeX, string sRangeY, int nColorIndex)
@@ -431,7 +433,7 @@ namespace ExcelIO
                     string sXValRange = "'" + sheetName + "'!$" + sXColS + "$" + sXRowS + ":$" + sXColE + "$" + sXRowE;
                     // 系列名
                     string sSerieName = "'" + sheetName + "'!$" + sKeretuCol + "$" + sKeretuName;
-                    pNewSeries.Formula = "=SERIES(" + sSerieName + "," + sValRange + "," + sXValRange + ",1)";
+                    pNewSeries.Formula = "=SERIES(" + sSerieName + "," + sXValRange + "," + sValRange + ",1)";
 
                 }
                 catch (Exception)
@@ -639,6 +641,8 @@ namespace ExcelIO
 
         public bool SetChartLineColor(int iSeriesIdx, int iColorIdx)
         {
+            bool bRtn = true;
+
             if (m_pChartObj == null)
                 return false;
 
@@ -651,7 +655,7 @@ namespace ExcelIO
             }
             catch (Exception)
             {
-
+                bRtn = false;
             }
             finally
             {
@@ -659,7 +663,7 @@ namespace ExcelIO
                 Marshal.ReleaseComObject(pDataSeries);
                 Marshal.ReleaseComObject(pSeries);
             }
-            return true;
+            return bRtn;
         }
 
         public bool ChartMovePosition(int nRow, int nCol)
@@ -703,7 +707,7 @@ namespace ExcelIO
             }
             catch (Exception)
             {
-
+                return false;
             }
 
             return true;

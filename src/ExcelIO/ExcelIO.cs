@@ -184,11 +184,12 @@ namespace ExcelIO
             float posy = System.Convert.ToSingle(range.MergeArea.Top);
             float hgt = 0;
             float wdt = 0;
-            using (System.IO.FileStream fs = new System.IO.FileStream(sFileName, System.IO.FileMode.Open))
+            using (System.IO.FileStream fs = new System.IO.FileStream(sFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
                 System.Drawing.Image img = System.Drawing.Bitmap.FromStream(fs);
                 hgt = img.Height;
                 wdt = img.Width;
+                img.Dispose();
             }
 
             //'セルのサイズにあわせて書き出すサイズを調整する
@@ -254,6 +255,7 @@ namespace ExcelIO
             float width = System.Convert.ToSingle(range.MergeArea.Width) - (float)(dMarginL + dMarginR);
             float hgt = Bitmap.Height;
             float wdt = Bitmap.Width;
+            Bitmap.Dispose();
 
             //'セルのサイズにあわせて書き出すサイズを調整する
             double divideRatio = 1.0;//'横基準比率
@@ -318,6 +320,7 @@ namespace ExcelIO
             float posy = System.Convert.ToSingle(range.MergeArea.Top);
             float hgt = img.Height;
             float wdt = img.Width;
+            img.Dispose();
 
             double divideRatio = 1.0;
             double ratioPostOffset = 1.0;
@@ -457,6 +460,7 @@ namespace ExcelIO
             
             float imgHeight = img.Height;
             float imgWidth = img.Width;
+            img.Dispose();
 
             double cellWidthRatio = (width - 2 * dMargin) / imgWidth;
             double cellHeightRatio = (height - 2 * dMargin) / imgHeight;
@@ -716,7 +720,14 @@ namespace ExcelIO
         public bool SetActiveChartSheet(string sChartName)
         {
             int iChart = this._getChartSheetIndex(sChartName);
-            return iChart > 0 && this.SetActiveChart(iChart);
+            if (iChart < 1)
+                return false;
+
+            Excel.Chart chart = (Excel.Chart)this.m_pBook.Charts.get_Item(iChart);
+            chart.Activate();
+
+            System.Runtime.InteropServices.Marshal.ReleaseComObject(chart);
+            return true;
         }
 
         /// <summary>アクティブなグラフの選択</summary>
@@ -738,7 +749,11 @@ namespace ExcelIO
 
             int lCnt = chs.Count;
             if (nChartIdx > lCnt)
+            {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(chs);
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(sheet);
                 return false;
+            }
 
             m_pChartObj = (Excel.ChartObject)chs.Item(nChartIdx);
             m_pChartObj.Activate();
@@ -761,7 +776,11 @@ namespace ExcelIO
 
             int iCnt = chs.Count;
             if (nChartIdx > iCnt)
+            {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(chs);
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(sheet);
                 return false;
+            }
 
             Excel.ChartObject pObjChart = (Excel.ChartObject)chs.Item(nChartIdx);
             try

@@ -35,6 +35,9 @@ namespace ExcelIO.Tests
             Assert.False(m_excel.SetActiveChart(2));
             Assert.False(m_excel.SetActiveChartSheet("Missing"));
             Assert.True(m_excel.SetActiveChartSheet("Chart Sheet"));
+            Assert.True(m_excel.SetElevation("", 30, ExcelIO.ESheetType.SHEET_CHART));
+            Assert.Equal("30", (string)SaveAndRead().Element("Chart").Attribute("Elevation"));
+            Assert.True(m_excel.SetActiveSheet("Data"));
 #pragma warning disable 618
             Assert.True(m_excel.SetActiveChartSheet(1));
 #pragma warning restore 618
@@ -81,7 +84,7 @@ namespace ExcelIO.Tests
             m_excel.SetActiveChart(1);
             Assert.Equal(2, m_excel.GetChartSeriesNum());
             Assert.True(m_excel.SetNewSeriesCollection("=Data!$A$2:$A$3", "=Data!$C$2:$C$3"));
-            Assert.True(m_excel.SetNewSeriesCollection("Data", 1, 2, 2, 2, 2, 3, 1, 2, 1, 3));
+            Assert.True(m_excel.SetNewSeriesCollection("Data", 1, 2, 1, 2, 1, 3, 2, 2, 2, 3));
             Assert.True(m_excel.SetNewSeriesCollection("=SERIES('Data'!R1C3,'Data'!R2C1:R3C1,'Data'!R2C3:R3C3,6)", Color.Lime, false, 2, 3));
             Assert.True(m_excel.SetNewSeriesCollectionBar("=SERIES(\"Bar\",,'Data'!R2C2:R3C2,7)", Color.Lime, false, 1, 1.5f));
             Assert.True(m_excel.SetNewSeriesCollectionArea("=SERIES(\"Area\",,'Data'!R2C3:R3C3,8)", Color.Blue, false, 1, 2f));
@@ -104,7 +107,7 @@ namespace ExcelIO.Tests
                 new[] { "'Data'!$C$1", "'Data'!$A$2:$A$3", "'Data'!$C$2:$C$3" },
                 new[] { "Bar", "", "'Data'!$B$2:$B$3" },
                 new[] { "Area", "", "'Data'!$C$2:$C$3" },
-                new[] { "'Data'!$C$1", "'Data'!$C$2:$C$3", "'Data'!$A$2:$A$3" },
+                new[] { "'Data'!$C$1", "'Data'!$A$2:$A$3", "'Data'!$C$2:$C$3" },
             }, SeriesOf(chart));
             XElement[] series = chart.Element("Chart").Elements("Series").ToArray();
             Func<int, string, string> border = (i, a) => (string)series[i].Element("Border").Attribute(a);

@@ -39,9 +39,11 @@ namespace ExcelIO.Tests
             Assert.True(m_excel.InsertPicture(1, 1, sPicture, 1, false));
             Assert.False(m_excel.InsertPicture("H1", PathOf("missing.png")));
             Assert.Equal("以下のファイルが見つかりませんでした\n" + PathOf("missing.png"), m_excel.GetCellValue("H1"));
+            using (System.IO.File.OpenRead(sPicture))
+                Assert.True(m_excel.InsertPicture("H3", sPicture, 0, false));
 
             XElement[] shapes = Sheet(SaveAndRead(), "Sheet1").Elements("Shape").ToArray();
-            Assert.Equal(8, shapes.Length);
+            Assert.Equal(9, shapes.Length);
             Assert.Equal(new[] { 72.5f, 22.5f, 95, 45 }, Place(shapes[0]));
             Assert.Equal(new[] { 48 + 2 + (144 - 6 - 100) / 2f, 15 + 1 + (60 - 4 - 50) / 2f, 100, 50 }, Place(shapes[1]));
             Assert.Equal(new[] { 240f, 15 + (30 - 24) / 2f, 48, 24 }, Place(shapes[2]));
