@@ -143,6 +143,8 @@ namespace Microsoft.Office.Interop.Excel
             object CreateBackup, XlSaveAsAccessMode AccessMode, object ConflictResolution, object AddToMru, object TextCodepage,
             object TextVisualLayout, object Local)
         {
+            if (App.Workbooks.List.Any(b => b != this && string.Equals(b.Name, Path.GetFileName((string)Filename), StringComparison.OrdinalIgnoreCase)))
+                throw Error("A workbook of the same name is open.");
             Set(FileFormat, "FileFormat");
             FullName = Path.GetFullPath((string)Filename);
             Name = Path.GetFileName(FullName);

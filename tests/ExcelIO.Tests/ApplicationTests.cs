@@ -131,6 +131,7 @@ namespace ExcelIO.Tests
             Assert.True(m_excel.OpenFile(sFile));
             Assert.True(m_excel.CloseFile(sFile));
             Assert.Equal(0, m_excel.CheckExcelBookStart(sFile));
+            Assert.True(m_excel.AddNewWorkBook());
         }
 
         [Fact]
@@ -164,6 +165,9 @@ namespace ExcelIO.Tests
         public void SaveWorkbookWithoutANameSavesTheOpenedFile()
         {
             string sFile = SavedBook("book.xlsx", "before");
+            NewBook();
+            Assert.False(m_excel.SaveWorkbook());
+            m_excel.ShutDownExcel(true);
             m_excel.StartUpExcel(false);
             m_excel.OpenFile(sFile);
             m_excel.SetCellValue("A1", "after");

@@ -64,6 +64,7 @@ namespace ExcelIO.Tests
             Assert.Equal(new[] { "Sheet1", "RightCopy", "LeftCopy", "End", "Moved" }, SheetNames());
             m_excel.SetActiveSheet("Moved");
             Assert.Equal("original", m_excel.GetCellValue("A1"));
+            Assert.False(m_excel.CopyWorksheet("Sheet1", "End", 1));
         }
 
         [Fact]

@@ -283,13 +283,13 @@ namespace ExcelIO
         {
             try {
                 if(m_sOpenFile.Length > 0) {
-                    SaveWorkbook(m_sOpenFile);
+                    return SaveWorkbook(m_sOpenFile);
                 }
             }
             catch (Exception) {
                 return false;
             }
-            return true;
+            return false;
         }
 
         public bool SaveWorkbook(string sFileName)
@@ -371,6 +371,8 @@ namespace ExcelIO
         {
             try {
                 m_pBook.Close(false, sFileName, false);
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(m_pBook);
+                m_pBook = null;
             }
             catch (Exception) {
                 return false;
@@ -631,7 +633,6 @@ namespace ExcelIO
             if (m_pSheet == null) { return retName; }
             Microsoft.Office.Interop.Excel._Worksheet sh = (Microsoft.Office.Interop.Excel._Worksheet)m_pSheet;
             retName = sh.Name;
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(sh);
             return retName;
         }
         private string _GetUniqSheetName(Workbook book, string sName) {
@@ -744,6 +745,7 @@ namespace ExcelIO
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(sh);
                 }
                 catch (Exception) {
+                    return false;
                 }
                 return true;
             }
@@ -816,15 +818,22 @@ namespace ExcelIO
                     }
                 }
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(sh);
+                //コピーできたときだけ保存する
+                bool bCopied = xlNewBook.Worksheets.Count > iCntBook;
                 try {
-                    xlNewBook.SaveAs(sBookName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Microsoft.Office.Interop.Excel.XlSaveAsAccessMode.xlExclusive, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                    if (bCopied) {
+                        xlNewBook.SaveAs(sBookName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Microsoft.Office.Interop.Excel.XlSaveAsAccessMode.xlExclusive, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                    }
+                }
+                catch (Exception) {
+                    bCopied = false;
+                }
+                finally {
+                    xlNewBook.Close(false, Type.Missing, Type.Missing);
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(xlNewBook);
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(xlBooks);
                 }
-                catch (Exception) {
-                    return false;
-                }
-                return true;
+                return bCopied;
             }
             return false;
         }
