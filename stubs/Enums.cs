@@ -22,7 +22,7 @@ namespace Microsoft.Office.Interop.Excel
     public enum XlDVAlertStyle { xlValidAlertStop = 1 }
     public enum XlFormatConditionOperator { xlBetween = 1, xlNotBetween = 2, xlEqual = 3, xlNotEqual = 4, xlGreater = 5, xlLess = 6, xlGreaterEqual = 7, xlLessEqual = 8 }
     public enum XlIMEMode { xlIMEModeNoControl = 0 }
-    public enum Constants { xlBoth = 1, xlLeft = -4131, xlCenter = -4108, xlRight = -4152, xlTop = -4160, xlBottom = -4107 }
+    public enum Constants { xlBoth = 1, xlLeft = -4131, xlCenter = -4108, xlRight = -4152, xlTop = -4160, xlBottom = -4107, xlJustify = -4130 }
 }
 
 namespace Microsoft.Office.Core

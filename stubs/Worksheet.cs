@@ -478,7 +478,17 @@ namespace Microsoft.Office.Interop.Excel
 
         public object HorizontalAlignment { get { return First.Get(); } set { StandIn.View<Cell>(AllCells()).Set(value); } }
 
-        public object VerticalAlignment { get { return First.Get(); } set { StandIn.View<Cell>(AllCells()).Set(value); } }
+        /// <summary>Only the vertical alignments (top, center, bottom, justify, distributed); Excel refuses any other value.</summary>
+        public object VerticalAlignment
+        {
+            get { return First.Get(); }
+            set
+            {
+                if (Array.IndexOf(new[] { -4160, -4108, -4107, -4130, -4117 }, Convert.ToInt32(value)) < 0)
+                    throw StandIn.Error("Unable to set the VerticalAlignment property of the Range class.");
+                StandIn.View<Cell>(AllCells()).Set(value);
+            }
+        }
 
         /// <summary>An edge of the range: the top edge is that of its top row's cells, inside lines those between its cells.</summary>
         public Indexer<Border> Borders

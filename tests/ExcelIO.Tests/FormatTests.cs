@@ -82,7 +82,7 @@ namespace ExcelIO.Tests
             }
             XElement sheet = Sheet(SaveAndRead(), "Sheet1");
             Assert.Equal(new[] { "1", "-4131", "-4108", "-4152" }, Enumerable.Range(1, 4).Select(c => Attr(CellOf(sheet, c, 1), null, "HorizontalAlignment")));
-            Assert.Equal(new[] { "1", "-4160", "-4108", "-4107" }, Enumerable.Range(1, 4).Select(c => Attr(CellOf(sheet, c, 2), null, "VerticalAlignment")));
+            Assert.Equal(new[] { "-4130", "-4160", "-4108", "-4107" }, Enumerable.Range(1, 4).Select(c => Attr(CellOf(sheet, c, 2), null, "VerticalAlignment")));
         }
 
         [Fact]

@@ -270,7 +270,7 @@ namespace ExcelIO
             switch (nAlign)
             {
                 case (int)Alignment.Stretch:
-                    pXrange.VerticalAlignment = Constants.xlBoth;
+                    pXrange.VerticalAlignment = Constants.xlJustify;
                     break;
                 case (int)Alignment.Left:
                     pXrange.VerticalAlignment = Constants.xlTop;
