@@ -170,9 +170,9 @@ namespace ExcelIO
             string sCol = getColumnName(nCol);
             string sColBound = sCol + @":" + sCol;
             Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).Range[sColBound, Type.Missing]);
-            Excel.Range pEntireRow = pRange.EntireColumn;
-            pEntireRow.Hidden = (object)bVisible;
-            Marshal.ReleaseComObject(pEntireRow);
+            Excel.Range pEntireColumn = pRange.EntireColumn;
+            pEntireColumn.Hidden = (object)bVisible;
+            Marshal.ReleaseComObject(pEntireColumn);
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
         }
@@ -189,9 +189,9 @@ namespace ExcelIO
             string sColCharTo = getColumnName(nColTo);
             string sColBound = sColCharFrom + @":" + sColCharTo;
             Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).Range[sColBound, Type.Missing]);
-            Excel.Range pEntireRow = pRange.EntireColumn;
-            pEntireRow.Hidden = (object)bVisible;
-            Marshal.ReleaseComObject(pEntireRow);
+            Excel.Range pEntireColumn = pRange.EntireColumn;
+            pEntireColumn.Hidden = (object)bVisible;
+            Marshal.ReleaseComObject(pEntireColumn);
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
         }
@@ -731,9 +731,9 @@ namespace ExcelIO
                 return false;
             }
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
-            Excel.Range r1 = (Excel.Range)(pSheetApp).Cells;
-            r1[nRow, nCol] = sText;
-            Marshal.ReleaseComObject(r1);
+            Excel.Range pRange = (Excel.Range)(pSheetApp).Cells;
+            pRange[nRow, nCol] = sText;
+            Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
             return true;
         }

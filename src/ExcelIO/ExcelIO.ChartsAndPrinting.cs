@@ -245,8 +245,8 @@ namespace ExcelIO
             if (m_pChartObj == null)
                 return false;
 
-            string sKeretuName = nXKeiretu.ToString();
-            string sKeretuCol = getColumnName(nYKeiretu);
+            string sKeiretuRow = nXKeiretu.ToString();
+            string sKeiretuCol = getColumnName(nYKeiretu);
 
             string sXRowS = nXRowS.ToString();
             string sXColS = getColumnName(nXColS);
@@ -259,7 +259,7 @@ namespace ExcelIO
             string sYColE = getColumnName(nYColE);
 
             // 系列名
-            string sSeriesName = ("='" + sheetName + "'!$" + sKeretuCol + "$" + sKeretuName);
+            string sSeriesName = ("='" + sheetName + "'!$" + sKeiretuCol + "$" + sKeiretuRow);
 
             // Y値
             string sValRange = "='" + sheetName + "'!$" + sYColS + "$" + sYRowS + ":$" + sYColE + "$" + sYRowE;
@@ -411,8 +411,8 @@ namespace ExcelIO
             Excel.SeriesCollection pSeries = (Excel.SeriesCollection)m_pChartObj.Chart.SeriesCollection(Type.Missing);
             for (int i = 0; i < nKeiretu.Length / 2 ; i++)
             {
-                string sKeretuName = nKeiretu[i, 0].ToString();
-                string sKeretuCol = getColumnName((int)nKeiretu[i, 1]);
+                string sKeiretuRow = nKeiretu[i, 0].ToString();
+                string sKeiretuCol = getColumnName((int)nKeiretu[i, 1]);
 
                 string sXRowS = oSX[i, 0].ToString();
                 string sXColS = getColumnName((int)oSX[i, 1]);
@@ -432,7 +432,7 @@ namespace ExcelIO
                     // X
                     string sXValRange = "'" + sheetName + "'!$" + sXColS + "$" + sXRowS + ":$" + sXColE + "$" + sXRowE;
                     // 系列名
-                    string sSerieName = "'" + sheetName + "'!$" + sKeretuCol + "$" + sKeretuName;
+                    string sSerieName = "'" + sheetName + "'!$" + sKeiretuCol + "$" + sKeiretuRow;
                     pNewSeries.Formula = "=SERIES(" + sSerieName + "," + sXValRange + "," + sValRange + ",1)";
 
                 }

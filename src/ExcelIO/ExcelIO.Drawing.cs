@@ -193,16 +193,16 @@ namespace ExcelIO
             }
 
             //'セルのサイズにあわせて書き出すサイズを調整する
-            double divideRatio = 1.0;
-            double ratioPostOffset = 1.0;
+            double widthRatio = 1.0;
+            double heightRatio = 1.0;
 
             if (System.Convert.ToSingle(range.MergeArea.Height) < hgt)
-                ratioPostOffset = hgt / System.Convert.ToSingle(range.MergeArea.Height);//'マージしたセルの高さに合わせて縮小する割合
+                heightRatio = hgt / System.Convert.ToSingle(range.MergeArea.Height);//'マージしたセルの高さに合わせて縮小する割合
             if (System.Convert.ToSingle(range.MergeArea.Width) < wdt)
-                divideRatio = wdt / System.Convert.ToSingle(range.MergeArea.Width);//'マージしたセルの横に合わせて縮小する割合
+                widthRatio = wdt / System.Convert.ToSingle(range.MergeArea.Width);//'マージしたセルの横に合わせて縮小する割合
 
             //'アスペクト比を固定してセルに収まるようにする
-            double ratio = divideRatio > ratioPostOffset ? divideRatio : ratioPostOffset;
+            double ratio = widthRatio > heightRatio ? widthRatio : heightRatio;
             hgt /= System.Convert.ToSingle(ratio);//'書き出す写真の高さ
             wdt /= System.Convert.ToSingle(ratio);//'書き出す写真の横
 
@@ -248,26 +248,26 @@ namespace ExcelIO
                 
             Excel.Range range = sheet.Range[sCell];
 
-            System.Drawing.Bitmap Bitmap = new System.Drawing.Bitmap(sFileName);
+            System.Drawing.Bitmap img = new System.Drawing.Bitmap(sFileName);
             float posx = (float)(System.Convert.ToSingle(range.MergeArea.Left) + dMarginL);
             float posy = (float)(System.Convert.ToSingle(range.MergeArea.Top) + dMarginT);
             float height = System.Convert.ToSingle(range.MergeArea.Height) - (float)(dMarginT + dMarginB);
             float width = System.Convert.ToSingle(range.MergeArea.Width) - (float)(dMarginL + dMarginR);
-            float hgt = Bitmap.Height;
-            float wdt = Bitmap.Width;
-            Bitmap.Dispose();
+            float hgt = img.Height;
+            float wdt = img.Width;
+            img.Dispose();
 
             //'セルのサイズにあわせて書き出すサイズを調整する
-            double divideRatio = 1.0;//'横基準比率
-            double ratioPostOffset = 1.0;//'縦基準比率
+            double widthRatio = 1.0;//'横基準比率
+            double heightRatio = 1.0;//'縦基準比率
 
             if (height < hgt)
-                ratioPostOffset = hgt / height;//'マージしたセルの高さに合わせて縮小する割合
+                heightRatio = hgt / height;//'マージしたセルの高さに合わせて縮小する割合
             if (width < wdt)
-                divideRatio = wdt / width;//'マージしたセルの横に合わせて縮小する割合
+                widthRatio = wdt / width;//'マージしたセルの横に合わせて縮小する割合
 
             //'アスペクト比を固定してセルに収まるようにする
-            double ratio = divideRatio > ratioPostOffset ? divideRatio : ratioPostOffset;
+            double ratio = widthRatio > heightRatio ? widthRatio : heightRatio;
             hgt /= System.Convert.ToSingle(ratio);//'書き出す写真の高さ
             wdt /= System.Convert.ToSingle(ratio);//'書き出す写真の横
 
@@ -322,17 +322,17 @@ namespace ExcelIO
             float wdt = img.Width;
             img.Dispose();
 
-            double divideRatio = 1.0;
-            double ratioPostOffset = 1.0;
+            double widthRatio = 1.0;
+            double heightRatio = 1.0;
 
             if (System.Convert.ToSingle(range.MergeArea.Height) < hgt)
-                ratioPostOffset = hgt / System.Convert.ToSingle(range.MergeArea.Height);//'マージしたセルの高さに合わせて縮小する割合
+                heightRatio = hgt / System.Convert.ToSingle(range.MergeArea.Height);//'マージしたセルの高さに合わせて縮小する割合
             if (System.Convert.ToSingle(range.MergeArea.Width) < wdt)
-                divideRatio = wdt / System.Convert.ToSingle(range.MergeArea.Width);//'マージしたセルの横に合わせて縮小する割合
+                widthRatio = wdt / System.Convert.ToSingle(range.MergeArea.Width);//'マージしたセルの横に合わせて縮小する割合
             
             {
                 //'アスペクト比を固定してセルに収まるようにする
-                double ratio = divideRatio > ratioPostOffset ? divideRatio : ratioPostOffset;
+                double ratio = widthRatio > heightRatio ? widthRatio : heightRatio;
                 hgt /= System.Convert.ToSingle(ratio);//'書き出す写真の高さ
                 wdt /= System.Convert.ToSingle(ratio);//'書き出す写真の横
 
@@ -831,12 +831,12 @@ namespace ExcelIO
             {
                 Excel.Chart chart = this.m_pChartObj.Chart;
 
-                Excel.Axis axisY = (Excel.Axis)chart.Axes(Excel.XlAxisType.xlCategory, Excel.XlAxisGroup.xlPrimary);
-                axisY.MinimumScale = dMinVal;//'最小値
-                axisY.MaximumScale = dMaxVal;// '最大値
+                Excel.Axis axisX = (Excel.Axis)chart.Axes(Excel.XlAxisType.xlCategory, Excel.XlAxisGroup.xlPrimary);
+                axisX.MinimumScale = dMinVal;//'最小値
+                axisX.MaximumScale = dMaxVal;// '最大値
                 
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(chart);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(axisY);
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(axisX);
                 
             }
             else

@@ -318,10 +318,10 @@ namespace ExcelIO
         #region HyperLink
         public void AddHyperLink(string orgCell, string link)
         {
-            Range linkRange2 = (Range)m_pSheet.get_Range(orgCell, System.Type.Missing);
-            linkRange2.Select();
-            m_pSheet.Hyperlinks.Add(linkRange2, link, System.Type.Missing, System.Type.Missing, System.Type.Missing);
-            Marshal.ReleaseComObject ( linkRange2 );
+            Range linkRange = (Range)m_pSheet.get_Range(orgCell, System.Type.Missing);
+            linkRange.Select();
+            m_pSheet.Hyperlinks.Add(linkRange, link, System.Type.Missing, System.Type.Missing, System.Type.Missing);
+            Marshal.ReleaseComObject ( linkRange );
         }
 
         public void AddHyperLink(int nCol, int nRow, string link)
@@ -341,15 +341,15 @@ namespace ExcelIO
 
         public void AddHyperLink(string orgCell, string sheetName, string cellRange, string screenTip)
         {
-            Range linkRange2 = (Range)m_pSheet.get_Range(orgCell, System.Type.Missing);
-            linkRange2.Select();
+            Range linkRange = (Range)m_pSheet.get_Range(orgCell, System.Type.Missing);
+            linkRange.Select();
 
             string strLink = string.Format("'{0}'!{1}", sheetName, cellRange);
             m_pSheet.Hyperlinks.Add(
-                linkRange2, "", strLink,
+                linkRange, "", strLink,
                 screenTip == null ? System.Type.Missing : screenTip,
                 System.Type.Missing);
-            Marshal.ReleaseComObject ( linkRange2 );
+            Marshal.ReleaseComObject ( linkRange );
         }
         public void AddHyperLink(int nCol, int nRow, string sheetName, string cellRange, string screenTip)
         {
@@ -358,15 +358,15 @@ namespace ExcelIO
 
         public void AddHyperLink(string orgCell, string sheetName, string cellRange, string screenTip, string textDisplay)
         {
-            Range linkRange2 = m_pSheet.get_Range(orgCell, System.Type.Missing);
-            linkRange2.Select();
+            Range linkRange = m_pSheet.get_Range(orgCell, System.Type.Missing);
+            linkRange.Select();
 
             string strLink = string.Format("'{0}'!{1}", sheetName, cellRange);
             m_pSheet.Hyperlinks.Add(
-                linkRange2, "", strLink,
+                linkRange, "", strLink,
                 screenTip == null ? System.Type.Missing : screenTip,
                 textDisplay);
-            Marshal.ReleaseComObject(linkRange2);
+            Marshal.ReleaseComObject(linkRange);
         }
 
         public void AddHyperLink(int nCol, int nRow, string sheetName, string cellRange, string screenTip, string textDisplay)

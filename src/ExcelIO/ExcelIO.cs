@@ -197,37 +197,37 @@ namespace ExcelIO
         /// <summary> Excel バージョン番号の取得 </summary>
         public int GetVersion()
         {
-            int Version = -1;
+            int iVersion = -1;
             if (m_pExcelApp != null) {
-                Version = _getVersionNo(m_pExcelApp.Version);
+                iVersion = _getVersionNo(m_pExcelApp.Version);
             }
-            return Version;
+            return iVersion;
         }
 
         private static int _getVersionNo(string version)
         {
-            int Version = -1;
+            int iVersion = -1;
             string svers = version;
             int isp = version.IndexOf('.');
             if (isp >= 0) {
                 svers = version.Substring(0, isp);
             }
-            if (!Int32.TryParse(svers, out Version)) {
+            if (!Int32.TryParse(svers, out iVersion)) {
                 return -1;
             }
 
-            return Version;
+            return iVersion;
         }
 
         [Obsolete("※GetVersion()へ移管")]
         public static int GetOfficeVersion()
         {
-            int Version = -1;
+            int iVersion = -1;
 
             try {
                 Application excelApp = new ApplicationClass();
                 if (excelApp != null) {
-                    Version = _getVersionNo(excelApp.Version);
+                    iVersion = _getVersionNo(excelApp.Version);
 
                     excelApp.Quit();
                 }
@@ -240,7 +240,7 @@ namespace ExcelIO
                 System.Console.Out.WriteLine(e.StackTrace);
             }
 
-            return Version;
+            return iVersion;
         }
 
         public bool OpenFile(string sFileName)
