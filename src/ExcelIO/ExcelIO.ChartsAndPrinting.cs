@@ -39,7 +39,7 @@ namespace ExcelIO
 			// Chart 取得
 			Excel.Chart pChart = (Excel.Chart)m_pChartObj.Chart;
 			Excel.Axis pAxis = (Excel.Axis)pChart.Axes(Excel.XlAxisType.xlCategory, Excel.XlAxisGroup.xlPrimary);
-			pAxis.TickLabelSpacing = (nNum / OFFICE_2002_NO + 1);
+			pAxis.TickLabelSpacing = (nNum / 10 + 1);
 
 			Marshal.ReleaseComObject(pAxis);
 			Marshal.ReleaseComObject(pChart);
@@ -579,9 +579,9 @@ namespace ExcelIO
                 {
                     elev = 80;
                 }
-                if (elev <= OFFICE_2002_NO)
+                if (elev <= 10)
                 {
-                    elev = OFFICE_2002_NO;
+                    elev = 10;
                 }
                 if (iSheetType == ESheetType.SHEET_SHEET)
                 {

@@ -33,7 +33,7 @@ namespace ExcelIO
         /// <summary>罫線を消す</summary>
         public void DeleteBorderLine(int nStartCol, int nStartRow, int nEndCol, int nEndRow, int nBorder)
         {
-            if (nBorder == 0 || nBorder == OFFICE_2002_NO)
+            if (nBorder == 0 || nBorder == 10)
             {
                 int[] borders = nBorder == 0
                     ? new[] { 1, 2, 3, 4, 7, 8 }
