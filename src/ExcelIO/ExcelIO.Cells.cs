@@ -24,7 +24,7 @@ namespace ExcelIO
             for (int nRow = nRowFrom; nRow <= nRowTo; nRow++)
             {
                 string sRow = Convert.ToString(nRow) + @":" + Convert.ToString(nRow);
-                Excel.Range pRowRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).Range[sRow, Type.Missing]);
+                Excel.Range pRowRange = pSheetApp.Range[sRow, Type.Missing];
                 double dHeight = 0.0;
                 try
                 {
@@ -51,7 +51,7 @@ namespace ExcelIO
         {
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
             string sRow = Convert.ToString(nRowFrom) + @":" + Convert.ToString(nRowTo);
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).Range[sRow, Type.Missing]);
+            Excel.Range pRange = pSheetApp.Range[sRow, Type.Missing];
             Excel.Range pEntireRow = pRange.EntireRow;
             pEntireRow.AutoFit();
             Marshal.ReleaseComObject(pEntireRow);
@@ -68,8 +68,8 @@ namespace ExcelIO
         {
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
             string sRow = Convert.ToString(nRow) + @":" + Convert.ToString(nRow);
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).Range[sRow, Type.Missing]);
-            pRange.RowHeight = (object)dHeight;
+            Excel.Range pRange = pSheetApp.Range[sRow, Type.Missing];
+            pRange.RowHeight = dHeight;
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
         }
@@ -84,8 +84,8 @@ namespace ExcelIO
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
             string sCol = getColumnName(nCol);
             string sColBound = sCol + @":" + sCol;
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).Range[sColBound, Type.Missing]);
-            pRange.ColumnWidth = (object)nW;
+            Excel.Range pRange = pSheetApp.Range[sColBound, Type.Missing];
+            pRange.ColumnWidth = nW;
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
         }
@@ -102,8 +102,8 @@ namespace ExcelIO
             string sColCharFrom = getColumnName(nColFrom);
             string sColCharTo = getColumnName(nColTo);
             string sColBound = sColCharFrom + @":" + sColCharTo;
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).Range[sColBound, Type.Missing]);
-            pRange.ColumnWidth = (object)nW;
+            Excel.Range pRange = pSheetApp.Range[sColBound, Type.Missing];
+            pRange.ColumnWidth = nW;
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
         }
@@ -119,7 +119,7 @@ namespace ExcelIO
             string sColCharFrom = getColumnName(nColFrom);
             string sColCharTo = getColumnName(nColTo);
             string sColBound = sColCharFrom + @":" + sColCharTo;
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).Range[sColBound, Type.Missing]);
+            Excel.Range pRange = pSheetApp.Range[sColBound, Type.Missing];
             pRange.EntireColumn.AutoFit();
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
@@ -135,9 +135,9 @@ namespace ExcelIO
         {
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
             string sRow = Convert.ToString(nRow) + @":" + Convert.ToString(nRow);
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).Range[sRow, Type.Missing]);
+            Excel.Range pRange = pSheetApp.Range[sRow, Type.Missing];
             Excel.Range pEntireRow = pRange.EntireRow;
-            pEntireRow.Hidden = (object)bVisible;
+            pEntireRow.Hidden = bVisible;
             Marshal.ReleaseComObject(pEntireRow);
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
@@ -152,9 +152,9 @@ namespace ExcelIO
         {
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
             string sRow = Convert.ToString(nRowFrom) + @":" + Convert.ToString(nRowTo);
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).Range[sRow, Type.Missing]);
+            Excel.Range pRange = pSheetApp.Range[sRow, Type.Missing];
             Excel.Range pEntireRow = pRange.EntireRow;
-            pEntireRow.Hidden = (object)bVisible;
+            pEntireRow.Hidden = bVisible;
             Marshal.ReleaseComObject(pEntireRow);
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
@@ -169,9 +169,9 @@ namespace ExcelIO
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
             string sCol = getColumnName(nCol);
             string sColBound = sCol + @":" + sCol;
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).Range[sColBound, Type.Missing]);
+            Excel.Range pRange = pSheetApp.Range[sColBound, Type.Missing];
             Excel.Range pEntireColumn = pRange.EntireColumn;
-            pEntireColumn.Hidden = (object)bVisible;
+            pEntireColumn.Hidden = bVisible;
             Marshal.ReleaseComObject(pEntireColumn);
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
@@ -188,9 +188,9 @@ namespace ExcelIO
             string sColCharFrom = getColumnName(nColFrom);
             string sColCharTo = getColumnName(nColTo);
             string sColBound = sColCharFrom + @":" + sColCharTo;
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).Range[sColBound, Type.Missing]);
+            Excel.Range pRange = pSheetApp.Range[sColBound, Type.Missing];
             Excel.Range pEntireColumn = pRange.EntireColumn;
-            pEntireColumn.Hidden = (object)bVisible;
+            pEntireColumn.Hidden = bVisible;
             Marshal.ReleaseComObject(pEntireColumn);
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
@@ -210,7 +210,7 @@ namespace ExcelIO
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
             string sStartName = getCellAddressName(nStartCol, nStartRow);
             string sEndName = getCellAddressName(nEndCol, nEndRow);
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).get_Range(sStartName, sEndName));
+            Excel.Range pRange = pSheetApp.get_Range(sStartName, sEndName);
             pRange.Merge(false);
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
@@ -231,7 +231,7 @@ namespace ExcelIO
         {
             string sName = getCellAddressName(nCol, nRow);
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).get_Range(sName, sName));
+            Excel.Range pRange = pSheetApp.get_Range(sName, sName);
             pRange.MergeCells = false;
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
@@ -256,7 +256,7 @@ namespace ExcelIO
             if (m_pBook == null)
                 return null;
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)(pSheetApp)).get_Range(sCell, Type.Missing));
+            Excel.Range pRange = pSheetApp.get_Range(sCell, Type.Missing);
             object oRet = null;
             oRet = pRange.get_Value(System.Reflection.Missing.Value);
             Marshal.ReleaseComObject(pRange);
@@ -379,8 +379,8 @@ namespace ExcelIO
                 return null;
             }
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).get_Range(getCellAddressName(nLUCol, nLURow),
-                getCellAddressName(nRLCol, nRLRow)));
+            Excel.Range pRange = pSheetApp.get_Range(getCellAddressName(nLUCol, nLURow),
+                getCellAddressName(nRLCol, nRLRow));
             object[,] aRet = (object[,])pRange.get_Value(System.Reflection.Missing.Value);
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
@@ -400,8 +400,8 @@ namespace ExcelIO
             }
             int nCols = nRLCol - nLUCol + 1;
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).get_Range(getCellAddressName(nLUCol, nRow),
-                getCellAddressName(nRLCol, nRow)));
+            Excel.Range pRange = pSheetApp.get_Range(getCellAddressName(nLUCol, nRow),
+                getCellAddressName(nRLCol, nRow));
             if (nCols == 1)
             {
                 object oRet = pRange.get_Value(System.Reflection.Missing.Value);
@@ -548,7 +548,7 @@ namespace ExcelIO
             }
 
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)(pSheetApp)).get_Range(sCell, Type.Missing));
+            Excel.Range pRange = pSheetApp.get_Range(sCell, Type.Missing);
             Excel.Range pcell = pRange.Cells;
             if (IsErrorCell(sCell) == false && (string)pcell.Text != string.Empty)
             {
@@ -569,7 +569,7 @@ namespace ExcelIO
         private bool IsErrorCell(string sCell)
         {
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)(pSheetApp)).get_Range(sCell, Type.Missing));
+            Excel.Range pRange = pSheetApp.get_Range(sCell, Type.Missing);
             bool bRet = pRange.Value2 is Int32;
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
@@ -611,7 +611,7 @@ namespace ExcelIO
             }
 
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)(pSheetApp)).get_Range(sCell, Type.Missing));
+            Excel.Range pRange = pSheetApp.get_Range(sCell, Type.Missing);
             Excel.Range pcell = null;
             foreach (Excel.Range range in pRange.MergeArea)
             {
@@ -731,7 +731,7 @@ namespace ExcelIO
                 return false;
             }
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
-            Excel.Range pRange = (Excel.Range)(pSheetApp).Cells;
+            Excel.Range pRange = pSheetApp.Cells;
             pRange[nRow, nCol] = sText;
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
@@ -745,7 +745,7 @@ namespace ExcelIO
         public void SetCellValue(string sCell, string sValue)
         {
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
-            Excel.Range pRange = ((Excel._Worksheet)pSheetApp).get_Range(sCell, sCell);
+            Excel.Range pRange = pSheetApp.get_Range(sCell, sCell);
             Excel.Range pcell = pRange.Cells;
             pcell[1, 1] = sValue;
             Marshal.ReleaseComObject(pcell);
@@ -878,7 +878,7 @@ namespace ExcelIO
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
             pSheetApp.Cells[nRow, nCol] = dValue;
             string sRange = GetRangeAddress(nCol, nCol, nRow, nRow);
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).get_Range(sRange, sRange));
+            Excel.Range pRange = pSheetApp.get_Range(sRange, sRange);
             string sFixString = "0_ ";
             if (nDecimalFixed > 0)
             {
@@ -1037,7 +1037,7 @@ namespace ExcelIO
             string sCellStart = getCellAddressName(nStartCol, nStartRow);
             string sCellEnd = getCellAddressName(nEndCol, nEndRow);
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).get_Range(sCellStart, sCellEnd));
+            Excel.Range pRange = pSheetApp.get_Range(sCellStart, sCellEnd);
             Excel.Range pCell = pRange.Cells;
             pRange.set_Value(Excel.XlRangeValueDataType.xlRangeValueDefault, aObject);
             Marshal.ReleaseComObject(pCell);
@@ -1065,7 +1065,7 @@ namespace ExcelIO
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
             string sCellRange1 = getCellAddressName(nColFrom, nRowFrom);
             string sCellRange2 = getCellAddressName(nColTo, nRowTo);
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).get_Range(sCellRange1, sCellRange2));
+            Excel.Range pRange = pSheetApp.get_Range(sCellRange1, sCellRange2);
             pRange.Copy(Type.Missing);
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
@@ -1085,7 +1085,7 @@ namespace ExcelIO
             }
             string sCell = getCellAddressName(nCol, nRow);
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).get_Range(sCell, Type.Missing));
+            Excel.Range pRange = pSheetApp.get_Range(sCell, Type.Missing);
             pRange.Select();
             pSheetApp.Paste(Type.Missing, Type.Missing);
             Marshal.ReleaseComObject(pRange);
@@ -1110,7 +1110,7 @@ namespace ExcelIO
             string sCell = getCellAddressName(nStartCol, nStartRow) + ":" +
                 getCellAddressName(nEndCol, nEndRow);
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).get_Range(sCell, Type.Missing));
+            Excel.Range pRange = pSheetApp.get_Range(sCell, Type.Missing);
             pRange.Select();
             pSheetApp.Paste(Type.Missing, Type.Missing);
             Marshal.ReleaseComObject(pRange);
@@ -1130,8 +1130,8 @@ namespace ExcelIO
                 return false;
             }
 
-            Excel.Range pCopyRange = (Excel.Range)(((Excel._Worksheet)m_pSheet).get_Range(sCopyRange, Type.Missing));
-            Excel.Range pPasteRange = (Excel.Range)(((Excel._Worksheet)m_pSheet).get_Range(sPasteRange, Type.Missing));
+            Excel.Range pCopyRange = m_pSheet.get_Range(sCopyRange, Type.Missing);
+            Excel.Range pPasteRange = m_pSheet.get_Range(sPasteRange, Type.Missing);
 
             bool bRet = true;
             try
@@ -1167,7 +1167,7 @@ namespace ExcelIO
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
             string sCellRange1 = getCellAddressName(nColFrom, nRowFrom);
             string sCellRange2 = getCellAddressName(nColTo, nRowTo);
-            Excel.Range pRange = (Excel.Range)(((Excel._Worksheet)pSheetApp).get_Range(sCellRange1, sCellRange2));
+            Excel.Range pRange = pSheetApp.get_Range(sCellRange1, sCellRange2);
             pRange.Replace(sFrom, (sTo == null) ? "" : sTo, Excel.XlLookAt.xlPart, Excel.XlSearchOrder.xlByRows, false, false, false, false);
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
@@ -1199,7 +1199,7 @@ namespace ExcelIO
             try
             {
                 Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
-                Excel.Range pRange = ((Excel._Worksheet)pSheetApp).get_Range(sCell, sCell);
+                Excel.Range pRange = pSheetApp.get_Range(sCell, sCell);
                 if (pRange != null)
                 {
                     pRange[1, 1] = sValue;
@@ -1238,7 +1238,7 @@ namespace ExcelIO
         {
             //应用到单元格
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
-            Excel.Range pRange = ((Excel._Worksheet)pSheetApp).get_Range(sCell, Type.Missing);
+            Excel.Range pRange = pSheetApp.get_Range(sCell, Type.Missing);
             Excel.Font pFont = pRange.Font;
             pFont.Size = nSize;
 

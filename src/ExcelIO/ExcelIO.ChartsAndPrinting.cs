@@ -22,7 +22,7 @@ namespace ExcelIO
                 eType = Excel.XlAxisType.xlValue;
 
 			// Chart 取得
-			Excel.Chart pChart = (Excel.Chart)m_pChartObj.Chart;
+			Excel.Chart pChart = m_pChartObj.Chart;
             Excel.Axis pAxis = (Excel.Axis)pChart.Axes(eType, Excel.XlAxisGroup.xlPrimary);
 
             pMinVal = pAxis.MinimumScale;
@@ -37,7 +37,7 @@ namespace ExcelIO
 		public void SetAxisMajorUnit(int nNum)
 		{
 			// Chart 取得
-			Excel.Chart pChart = (Excel.Chart)m_pChartObj.Chart;
+			Excel.Chart pChart = m_pChartObj.Chart;
 			Excel.Axis pAxis = (Excel.Axis)pChart.Axes(Excel.XlAxisType.xlCategory, Excel.XlAxisGroup.xlPrimary);
 			pAxis.TickLabelSpacing = (nNum / 10 + 1);
 

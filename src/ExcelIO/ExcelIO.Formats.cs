@@ -14,8 +14,8 @@ namespace ExcelIO
         public void SetCellFontColor(string sCell, int iColor)
         {
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-            Range pXrange = (Range)pXsheet.get_Range(sCell,Missing.Value);
-            Microsoft.Office.Interop.Excel.Font fFont = (Microsoft.Office.Interop.Excel.Font)pXrange.Font;
+            Range pXrange = pXsheet.get_Range(sCell,Missing.Value);
+            Microsoft.Office.Interop.Excel.Font fFont = pXrange.Font;
             fFont.ColorIndex = iColor;
 
             Marshal.ReleaseComObject(fFont);
@@ -36,7 +36,7 @@ namespace ExcelIO
         {
             if ( m_pSelectRange == null ) return;
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-            Microsoft.Office.Interop.Excel.Font fFont = (Microsoft.Office.Interop.Excel.Font)m_pSelectRange.Font;
+            Microsoft.Office.Interop.Excel.Font fFont = m_pSelectRange.Font;
             fFont.ColorIndex = getExcelColorIndex( cr );
 
             Marshal.ReleaseComObject ( fFont );
@@ -49,8 +49,8 @@ namespace ExcelIO
         public void SetCellBackColor(string sCell, int iColor)
         {
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-            Range pXrange = (Range)pXsheet.get_Range(sCell, Missing.Value);
-            Interior fInterior = (Interior)pXrange.Interior;
+            Range pXrange = pXsheet.get_Range(sCell, Missing.Value);
+            Interior fInterior = pXrange.Interior;
             fInterior.ColorIndex = iColor;
             
             Marshal.ReleaseComObject(fInterior);
@@ -73,8 +73,8 @@ namespace ExcelIO
             string cellAddressTo = getCellAddressName(nColTo, nRowTo);
 
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-            Range pXrange = (Range)pXsheet.Range[cellAddressFrom, cellAddressTo];
-            Interior fInterior = (Interior)pXrange.Interior;
+            Range pXrange = pXsheet.Range[cellAddressFrom, cellAddressTo];
+            Interior fInterior = pXrange.Interior;
             fInterior.ColorIndex = getExcelColorIndex(cr);
 
             Marshal.ReleaseComObject(fInterior);
@@ -86,7 +86,7 @@ namespace ExcelIO
         {
             if ( m_pSelectRange == null ) return;
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-            Interior fInterior = (Interior)m_pSelectRange.Interior;
+            Interior fInterior = m_pSelectRange.Interior;
             fInterior.ColorIndex = iColor;
             
             Marshal.ReleaseComObject( fInterior );
@@ -112,7 +112,7 @@ namespace ExcelIO
             bool bStrikethrough, int nScript, int nUnderline, System.Drawing.Color cr)
         {
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-            Range pXrange = (Range)pXsheet.Range[sCell, sCell];
+            Range pXrange = pXsheet.Range[sCell, sCell];
 
             if ( pXrange != null )
             {
@@ -131,13 +131,13 @@ namespace ExcelIO
             bool bStrikethrough, int nScript, int nUnderline, System.Drawing.Color cr)
         {
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-            Range pXrange = (Range)pXsheet.Range[sCell, sCell];
+            Range pXrange = pXsheet.Range[sCell, sCell];
             
             if ( pXrange != null )
             {
-                Characters pChar = (Characters)pXrange.Characters[nStrCharNo, nCharNum];
+                Characters pChar = pXrange.Characters[nStrCharNo, nCharNum];
                 if ( pChar == null ) return;
-                Microsoft.Office.Interop.Excel.Font fFont = (Microsoft.Office.Interop.Excel.Font)pChar.Font;
+                Microsoft.Office.Interop.Excel.Font fFont = pChar.Font;
                 _changeFont( fFont, sFontName, sFontStyle, nFontSize, bStrikethrough, nScript, nUnderline, cr );
                 Marshal.ReleaseComObject ( pChar );
                 Marshal.ReleaseComObject ( fFont );
@@ -155,13 +155,13 @@ namespace ExcelIO
         public void SetCellPartSuperScript(string sCell, int nStrCharNo, int nCharNum)
         {
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-            Range pXrange = (Range)pXsheet.Range[sCell, sCell];
+            Range pXrange = pXsheet.Range[sCell, sCell];
 
             if (pXrange != null)
             {
-                Characters pChar = (Characters)pXrange.Characters[nStrCharNo, nCharNum];
+                Characters pChar = pXrange.Characters[nStrCharNo, nCharNum];
                 if (pChar == null) return;
-                Microsoft.Office.Interop.Excel.Font fFont = (Microsoft.Office.Interop.Excel.Font)pChar.Font;
+                Microsoft.Office.Interop.Excel.Font fFont = pChar.Font;
                 fFont.Superscript = true;
                 Marshal.ReleaseComObject(pChar);
                 Marshal.ReleaseComObject(fFont);
@@ -177,13 +177,13 @@ namespace ExcelIO
         public void SetCellPartSubScript(string sCell, int nStrCharNo, int nCharNum)
         {
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-            Range pXrange = (Range)pXsheet.Range[sCell, sCell];
+            Range pXrange = pXsheet.Range[sCell, sCell];
 
             if (pXrange != null)
             {
-                Characters pChar = (Characters)pXrange.Characters[nStrCharNo, nCharNum];
+                Characters pChar = pXrange.Characters[nStrCharNo, nCharNum];
                 if (pChar == null) return;
-                Microsoft.Office.Interop.Excel.Font fFont = (Microsoft.Office.Interop.Excel.Font)pChar.Font;
+                Microsoft.Office.Interop.Excel.Font fFont = pChar.Font;
                 fFont.Subscript = true;
                 Marshal.ReleaseComObject(fFont);
                 Marshal.ReleaseComObject(pChar);
@@ -206,7 +206,7 @@ namespace ExcelIO
         public void SetCellFontStyle(string sCell, bool bItalic, bool bBold, bool bUnderLine)
         {
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-            Range pXrange = (Range)pXsheet.Range[sCell, Missing.Value];
+            Range pXrange = pXsheet.Range[sCell, Missing.Value];
 
             if (pXrange != null)
             {
@@ -238,7 +238,7 @@ namespace ExcelIO
         {
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
             string cellAddress = getCellAddressName(nCol, nRow);
-            Range pXrange = (Range)pXsheet.Range[cellAddress, Missing.Value];
+            Range pXrange = pXsheet.Range[cellAddress, Missing.Value];
             switch (nAlign)
             {
                 case (int)Alignment.Stretch:
@@ -266,7 +266,7 @@ namespace ExcelIO
         {
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
             string cellAddress = getCellAddressName(nCol, nRow);
-            Range pXrange = (Range)pXsheet.Range[cellAddress, Missing.Value];
+            Range pXrange = pXsheet.Range[cellAddress, Missing.Value];
             switch (nAlign)
             {
                 case (int)Alignment.Stretch:
@@ -295,7 +295,7 @@ namespace ExcelIO
         {
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
             string cellAddress = GetRangeAddress(iCol, iCol, iRow, iRow);
-            Range pXrange = (Range)pXsheet.Range[cellAddress, Missing.Value];
+            Range pXrange = pXsheet.Range[cellAddress, Missing.Value];
             pXrange.Formula = szFormula;
 	
             Marshal.ReleaseComObject(pXrange);
@@ -305,7 +305,7 @@ namespace ExcelIO
         {
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
             string cellAddress = GetRangeAddress(iCol, iCol, iRow, iRow);
-            Range pXrange = (Range)pXsheet.Range[cellAddress, Missing.Value];
+            Range pXrange = pXsheet.Range[cellAddress, Missing.Value];
             string sRtn = Convert.ToString(pXrange.Formula);
        
             Marshal.ReleaseComObject(pXrange);
@@ -318,7 +318,7 @@ namespace ExcelIO
         #region HyperLink
         public void AddHyperLink(string orgCell, string link)
         {
-            Range linkRange = (Range)m_pSheet.get_Range(orgCell, System.Type.Missing);
+            Range linkRange = m_pSheet.get_Range(orgCell, System.Type.Missing);
             linkRange.Select();
             m_pSheet.Hyperlinks.Add(linkRange, link, System.Type.Missing, System.Type.Missing, System.Type.Missing);
             Marshal.ReleaseComObject ( linkRange );
@@ -341,7 +341,7 @@ namespace ExcelIO
 
         public void AddHyperLink(string orgCell, string sheetName, string cellRange, string screenTip)
         {
-            Range linkRange = (Range)m_pSheet.get_Range(orgCell, System.Type.Missing);
+            Range linkRange = m_pSheet.get_Range(orgCell, System.Type.Missing);
             linkRange.Select();
 
             string strLink = string.Format("'{0}'!{1}", sheetName, cellRange);
@@ -379,7 +379,7 @@ namespace ExcelIO
         public void SetValidation(string sCell, int nType, string sRange)
         {
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-            Range pXrange = (Range)pXsheet.Range[sCell, Missing.Value];
+            Range pXrange = pXsheet.Range[sCell, Missing.Value];
             Validation vValidation = pXrange.Validation;
             sRange = "="+sRange;
             try
@@ -419,7 +419,7 @@ namespace ExcelIO
         {
             string cellAddress = getCellAddressName(nCol, nRow);
    			Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-            Range pXrange = (Range)pXsheet.Range[cellAddress, Missing.Value];
+            Range pXrange = pXsheet.Range[cellAddress, Missing.Value];
             Validation vValidation = pXrange.Validation;
             sRange = "=" + sRange;
             XlDVAlertStyle alertStyle = (XlDVAlertStyle)nAlertStyle;
@@ -443,7 +443,7 @@ namespace ExcelIO
         {
             string cellAddress = getCellAddressName(nCol, nRow);
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-            Range pXrange = (Range)pXsheet.Range[cellAddress, Missing.Value];
+            Range pXrange = pXsheet.Range[cellAddress, Missing.Value];
             Validation vValidation = pXrange.Validation;
             XlDVAlertStyle alertStyle = (XlDVAlertStyle)nAlertStyle;
             try
@@ -496,7 +496,7 @@ namespace ExcelIO
         {
             string cellAddress = getCellAddressName(nCol, nRow);
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-            Range pXrange = (Range)pXsheet.Range[cellAddress, Missing.Value];
+            Range pXrange = pXsheet.Range[cellAddress, Missing.Value];
             Validation vValidation = pXrange.Validation;
             XlDVAlertStyle alertStyle = (XlDVAlertStyle)nAlertStyle;
             try
@@ -550,7 +550,7 @@ namespace ExcelIO
         {
             string cellAddress = getCellAddressName(nCol, nRow);
             Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-            Range pXrange = (Range)pXsheet.Range[cellAddress, Missing.Value];
+            Range pXrange = pXsheet.Range[cellAddress, Missing.Value];
             Validation vValidation = pXrange.Validation;
             try
             {
@@ -578,7 +578,7 @@ namespace ExcelIO
             bool bRtn = true;
             string cellAddress = getCellAddressName(nCol, nRow);
 			Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-			Range pXrange = (Range)pXsheet.Range[cellAddress, Missing.Value];
+			Range pXrange = pXsheet.Range[cellAddress, Missing.Value];
             try
             {
                 if (sText == "")
@@ -609,7 +609,7 @@ namespace ExcelIO
             
             string cellAddress = getCellAddressName(nCol, nRow);
    			Worksheet pXsheet = (Worksheet)m_pBook.ActiveSheet;
-			Range pXrange = (Range)pXsheet.Range[cellAddress, Missing.Value];
+			Range pXrange = pXsheet.Range[cellAddress, Missing.Value];
             try
             {
                 sText = pXrange.Comment.Text(Missing.Value, Missing.Value, Missing.Value);

@@ -646,7 +646,7 @@ namespace ExcelIO
         }
 
 
-        public int GetSheetNum() { return (int)m_pBook.Worksheets.Count; }
+        public int GetSheetNum() { return m_pBook.Worksheets.Count; }
 
         public bool IsExistSheet(string sSheetName)
         {
@@ -788,10 +788,10 @@ namespace ExcelIO
                 //コピー先ブックを開く
                 Workbook xlNewBook;
                 if (!File.Exists(sBookName)) {
-                    xlNewBook = (Workbook)xlBooks.Add(sTemplateFile);
+                    xlNewBook = xlBooks.Add(sTemplateFile);
                 }
                 else {
-                    xlNewBook = (Workbook)xlBooks.Add(sBookName);
+                    xlNewBook = xlBooks.Add(sBookName);
                 }
                 int iCntBook = xlNewBook.Worksheets.Count;
                 Worksheet sh = (Worksheet)m_pBook.Worksheets.get_Item(nIdx);
