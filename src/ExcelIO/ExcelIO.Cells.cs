@@ -257,8 +257,7 @@ namespace ExcelIO
                 return null;
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
             Excel.Range pRange = pSheetApp.get_Range(sCell, Type.Missing);
-            object oRet = null;
-            oRet = pRange.get_Value(System.Reflection.Missing.Value);
+            object oRet = pRange.get_Value(System.Reflection.Missing.Value);
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
             if (oRet == null)
@@ -994,8 +993,6 @@ namespace ExcelIO
             {
                 return false;
             }
-            int nTotalRow = nRLRow - nLURow + 1;
-            int nTotalCol = nRLCol - nLUCol + 1;
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
             int nCount = 0;
             for (int nRow = nLURow; nRow <= nRLRow && nCount < raRangeText.Count; nRow++)
@@ -1038,9 +1035,7 @@ namespace ExcelIO
             string sCellEnd = getCellAddressName(nEndCol, nEndRow);
             Excel.Worksheet pSheetApp = (Excel.Worksheet)m_pBook.ActiveSheet;
             Excel.Range pRange = pSheetApp.get_Range(sCellStart, sCellEnd);
-            Excel.Range pCell = pRange.Cells;
             pRange.set_Value(Excel.XlRangeValueDataType.xlRangeValueDefault, aObject);
-            Marshal.ReleaseComObject(pCell);
             Marshal.ReleaseComObject(pRange);
             Marshal.ReleaseComObject(pSheetApp);
             return true;

@@ -463,9 +463,6 @@ namespace ExcelIO
             {
 
             }
-            finally
-            {
-            }
 
             return bRtn;
         }
@@ -556,9 +553,6 @@ namespace ExcelIO
             {
 
             }
-            finally
-            {
-            }
 
             return bRtn;
         }
@@ -591,7 +585,6 @@ namespace ExcelIO
                     {
                         return false;
                     }
-                    int count = cObjs.Count;
                     bool ffind = false;
                     foreach (Excel.ChartObject chartobj in cObjs)
                     {

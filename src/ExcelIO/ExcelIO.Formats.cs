@@ -103,8 +103,8 @@ namespace ExcelIO
             oFont.FontStyle = sFontStyle;
             oFont.Size = nFontSize;
             oFont.Strikethrough = bStrikethrough;
-            oFont.Superscript = nScript == 1 ? true : false;
-            oFont.Subscript = nScript == 2 ? true : false;
+            oFont.Superscript = nScript == 1;
+            oFont.Subscript = nScript == 2;
             oFont.Underline = nUnderline;
             oFont.ColorIndex = getExcelColorIndex(cr);            
         }

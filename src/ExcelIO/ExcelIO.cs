@@ -631,8 +631,7 @@ namespace ExcelIO
         public string GetSheetName() {
             var retName = string.Empty;
             if (m_pSheet == null) { return retName; }
-            Microsoft.Office.Interop.Excel._Worksheet sh = (Microsoft.Office.Interop.Excel._Worksheet)m_pSheet;
-            retName = sh.Name;
+            retName = m_pSheet.Name;
             return retName;
         }
         private string _GetUniqSheetName(Workbook book, string sName) {
